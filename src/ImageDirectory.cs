@@ -64,7 +64,7 @@ namespace TriPhoto
         /// <summary>
         /// Répertoire de base pour la création des sous répertoires
         /// </summary>
-        public string DirectoryBase { set { _directoryBase = value; } }
+        public string DirectoryBase { get { return _directoryBase; } set { _directoryBase = value; } }
 
         /// <summary>
         /// Liste des fichiers images
@@ -75,7 +75,8 @@ namespace TriPhoto
             {
                 if (_fileList == null)
                     _fileList = new List<string>();
-                // il faut récolter les fichiers
+                // il faut récolter les fichiers, en refaisant la liste à chaque lecture
+                _fileList.Clear();
                 if (_elements.Count != 0)
                 {
                     foreach (ImageElement l_elem in _elements)
@@ -105,7 +106,8 @@ namespace TriPhoto
         public void ReloadDirectory(MouseButtonEventHandler l_mouseUpCallBack, ImageState in_imageState)
         {
             // Every element is recreated from the stored paths, so rotation, grey mode and
-            // selection are lost.
+            // selection are lost. Setting the state has the manager add the element to the
+            // directory of that state, which LoadProject makes this one first.
             _elements.Clear();
             foreach (string l_full in _fileList)
             {
@@ -115,7 +117,6 @@ namespace TriPhoto
                 l_vignette.ImageState = in_imageState;
                 l_vignette.Cursor = Cursors.Hand;
                 l_vignette.MouseUp += new MouseButtonEventHandler(l_mouseUpCallBack.Invoke);
-                _elements.Add(l_vignette);
             }
         }
         /// <summary>

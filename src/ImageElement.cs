@@ -101,6 +101,8 @@ namespace TriPhoto
                     viewBorder.BorderThickness = new Thickness(2.0);
                     viewBorder.CornerRadius = new CornerRadius(4.0);
                     viewBorder.Tag = this;
+                    viewBorder.MouseEnter += new System.Windows.Input.MouseEventHandler(viewBorder_MouseEnter);
+                    viewBorder.MouseLeave += new System.Windows.Input.MouseEventHandler(viewBorder_MouseLeave);
                 }
                 return viewImage;
             }
@@ -435,9 +437,9 @@ namespace TriPhoto
         public void RotateClockWise()
         {
             // The C# % keeps the sign of the left operand, so rotation stays between -270 and 270.
-            // For example, -270 - 90 = -360, which becomes 0. TransformedBitmap accepts only
-            // multiples of 90 degrees.
-            rotation = (rotation - 90) % 360;
+            // For example, 270 + 90 = 360, which becomes 0. TransformedBitmap accepts only
+            // multiples of 90 degrees, and turns a positive angle clockwise.
+            rotation = (rotation + 90) % 360;
             Rotate();
         }
 
@@ -446,7 +448,7 @@ namespace TriPhoto
         /// </summary>
         public void RotateUnClockWise()
         {
-            rotation = (rotation + 90) % 360;
+            rotation = (rotation - 90) % 360;
             Rotate();
         }
 
@@ -513,8 +515,8 @@ namespace TriPhoto
                     // conversion.
                     BitmapSource rotatedImage = new TransformedBitmap(decoder.Frames[0],new RotateTransform(rotation));
 
-                    // Get the color context.
-                    ReadOnlyCollection<ColorContext> colors = new ReadOnlyCollection<ColorContext>(decoder.Frames[0].ColorContexts);
+                    // Get the color context, null when the picture carries no colour profile.
+                    ReadOnlyCollection<ColorContext> colors = decoder.Frames[0].ColorContexts;
                     // Convert to gray collors
                     if (inGray == true)
                     {

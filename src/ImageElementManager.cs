@@ -133,7 +133,7 @@ namespace TriPhoto
         /// <summary>
         /// Only the keep directory goes into directoryList. The three fixed directories are held
         /// apart, so code that loops over directoryList does not handle them twice. directoryBase
-        /// is still null here and is set by AnalyseDirectory.
+        /// is still null here and is set by AnalyseDirectory or LoadProject.
         /// </summary>
         public ImageElementManager()
         {
@@ -304,36 +304,39 @@ namespace TriPhoto
 
                     // Fixed directories are recognised by comparing names with the resource
                     // strings, not by their position in the file. A directory whose saved name
-                    // differs from the current resource value lands in the custom branch.
+                    // differs from the current resource value lands in the custom branch. Each
+                    // one becomes the directory of its state before it is reloaded, so that
+                    // MoveImageInState files its images in it and in no other.
                     if (imageDir.Name == A_GARDER)
                     {
-                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.A_GARDER);
                         imageAGarderDirectory = imageDir;
+                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.A_GARDER);
                         imageAGarderDirectory.ComputeMaxWidthFromWidth(MAX_WIDTH);
                         directoryList.Add(imageAGarderDirectory);
                     }
                     else if (imageDir.Name == A_SUPPRIMER)
                     {
-                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.A_SUPPRIMER);
                         imageASupprimerDirectory = imageDir;
+                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.A_SUPPRIMER);
                         imageASupprimerDirectory.ComputeMaxWidthFromWidth(MAX_WIDTH);
                     }
                     else if (imageDir.Name == A_DETERMINER)
                     {
-                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.NON_DETERMINE);
                         imageADeterminerDirectory = imageDir;
+                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.NON_DETERMINE);
                         imageADeterminerDirectory.ComputeMaxWidthFromWidth(MAX_WIDTH);
                     }
                     else if (imageDir.Name == NON_CLASSE)
                     {
-                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.NON_CLASSE);
                         imageNonClasseDirectory = imageDir;
+                        imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.NON_CLASSE);
                         // Unclassified thumbnails follow the panel width; every other directory
                         // uses MAX_WIDTH.
                         imageNonClasseDirectory.ComputeMaxWidthFromWidth(listImageNonClasser.Width);
                     }
                     else
                     {
+                        imageAGarderDirectory = imageDir;
                         imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.A_GARDER);
                         directoryList.Add(imageDir);
                         // A directory named GARDER is loaded and kept in directoryList but is not
@@ -346,6 +349,10 @@ namespace TriPhoto
                         imageDir.ComputeMaxWidthFromWidth(MAX_WIDTH);
                     }
                 }
+                // The base folder is saved with every directory. The keep panel then shows the
+                // last keep directory loaded alone, as SetDefaultDirectory does.
+                directoryBase = imageASupprimerDirectory.DirectoryBase;
+                this.SetDefaultDirectory(imageAGarderDirectory.Name);
             }
             if (LoadEnd != null)
             {
@@ -357,7 +364,7 @@ namespace TriPhoto
         /// <summary>
         /// Scans row by row for the first cell that no child occupies. autorize becomes true when
         /// some child already sits in the cell. Returns false with -1,-1 when every cell is taken;
-        /// an empty grid definition still counts as one row and one column.
+        /// ImageStack declares one row and one column, so the scan starts from a 1x1 grid.
         /// </summary>
         private bool GetFreeGridStore(out int out_row, out int out_colunm)
         {
@@ -694,7 +701,7 @@ namespace TriPhoto
         /// <summary>
         /// directoryList is copied first because RemDirectoy removes from it while the loop runs.
         /// AddDirectory then creates the default keep directory, and the fixed three directories
-        /// are left as they are.
+        /// are emptied, so that Apply copies nothing of the cleared project.
         /// </summary>
         public void Clear()
         {
@@ -709,6 +716,9 @@ namespace TriPhoto
             listImageASupprimer.Children.Clear();
             listImageADeterminer.Children.Clear();
             listImageAGarder.Children.Clear();		
+            imageADeterminerDirectory.ImageElements.Clear();
+            imageASupprimerDirectory.ImageElements.Clear();
+            imageNonClasseDirectory.ImageElements.Clear();
             principaleView.Children.Clear();
             if (principaleView.ColumnDefinitions.Count > 1)
             {

@@ -61,14 +61,13 @@ namespace TriPhoto
 
         void ImageListScrollViewer_KeyUp(object sender, KeyEventArgs e){
             List<ImageElement> imgList = null;
-            int ind = 0;
+            int ind = -1;
 
             imgList = ImageElementManager.Manager.GetSelectedImage();
             if (imgList.Count > 0)
             {
-                // With nothing selected, ind stays 0, so Down selects the second picture and Up
-                // does nothing. A selected picture that is not in this list gives -1, so Down
-                // selects the first one.
+                // With nothing selected, ind stays -1, so Down selects the first picture and Up
+                // does nothing. A selected picture that is not in this list also gives -1.
                 ind = ImageListStack.Children.IndexOf(imgList[0].Border);
             }
 
@@ -205,16 +204,13 @@ namespace TriPhoto
         }
         void ImageStackBorder_Drop(object sender, System.Windows.DragEventArgs e)
         {
-            if (sender == this.ImageStackBorder)
-                return;
-
             List<ImageElement> imgList = e.Data.GetData(DataFormats.Locale) as List<ImageElement>;
 
             // A single picture is shown unless it was dropped on itself. Several pictures switch
             // compare mode on first so that all of them are shown together.
             if (imgList.Count == 1)
             {
-                if (e.Source != imgList[0])
+                if (e.Source != imgList[0].ViewImage)
                 {
                     ImageElementManager.Manager.Show(imgList[0]);
                 }
@@ -264,9 +260,9 @@ namespace TriPhoto
 
             // The index is read before the state change, so the picture that then sits at that
             // position becomes the new selection. This only happens when exactly one picture is
-            // shown; otherwise, or when the picture was not in the list (-1), the selection is
-            // cleared.
-            if (selectionIndex != -1 && this.ImageStack.Children.Count == 1 && ImageListStack.Children.Count > 0)
+            // shown; otherwise, or when the picture was not in the list (-1) or was its last one,
+            // the selection is cleared.
+            if (selectionIndex != -1 && this.ImageStack.Children.Count == 1 && selectionIndex < ImageListStack.Children.Count)
             {
                 ImageElementManager.Manager.Select((ImageListStack.Children[selectionIndex] as Border).Tag as ImageElement);
             }
@@ -309,7 +305,7 @@ namespace TriPhoto
             {
                 elt.ImageState = ImageState.A_SUPPRIMER;
             }
-            if ((selectionIndex != -1 && this.ImageStack.Children.Count == 1) && ImageListStack.Children.Count > 0)
+            if ((selectionIndex != -1 && this.ImageStack.Children.Count == 1) && selectionIndex < ImageListStack.Children.Count)
             {
                 ImageElementManager.Manager.Select((ImageListStack.Children[selectionIndex] as Border).Tag as ImageElement);
             }
@@ -349,7 +345,7 @@ namespace TriPhoto
             {
                 elt.ImageState = ImageState.NON_DETERMINE;
             }
-            if ((selectionIndex != -1 && this.ImageStack.Children.Count == 1) && ImageListStack.Children.Count > 0)
+            if ((selectionIndex != -1 && this.ImageStack.Children.Count == 1) && selectionIndex < ImageListStack.Children.Count)
             {
                 ImageElementManager.Manager.Select((ImageListStack.Children[selectionIndex] as Border).Tag as ImageElement);
             }
