@@ -207,7 +207,7 @@ namespace TriPhoto
             List<ImageElement> imgList = e.Data.GetData(DataFormats.Locale) as List<ImageElement>;
 
             // A single picture is shown unless it was dropped on itself. Several pictures switch
-            // compare mode on first so that all of them are shown together.
+            // compare mode on first, through its toggle, so that all of them are shown together.
             if (imgList.Count == 1)
             {
                 if (e.Source != imgList[0].ViewImage)
@@ -217,7 +217,7 @@ namespace TriPhoto
             }
             else if (imgList.Count > 1)
             {
-                ImageElementManager.Manager.CompareMode = true;
+                this.CompareButton.IsChecked = true;
 
                 foreach (ImageElement img in imgList)
                 {
@@ -447,6 +447,50 @@ namespace TriPhoto
             // The button is removed through the menu's Tag, which points to the button that owns
             // this menu.
             this.menuWrapPanel.Children.Remove(cm.Tag as Button);
+
+            // Quand le repertoire supprime est le courant, le dernier bouton restant devient le
+            // courant, ou le repertoire par defaut est recree s'il n'en reste aucun.
+            if (this.JeGardeLabel.Content as string == ind.Tag as string)
+            {
+                List<Button> boutons = this.BoutonsRepertoire();
+                if (boutons.Count > 0)
+                {
+                    this.SetRepertoireCourrant(boutons[boutons.Count - 1], null);
+                }
+                else
+                {
+                    this.AjoutRepertoire(Properties.Resources.IKeepTooltip);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Les boutons des repertoires sont ceux du menu qui portent un ContextMenu, dans leur
+        /// ordre.
+        /// </summary>
+        private List<Button> BoutonsRepertoire()
+        {
+            List<Button> boutons = new List<Button>();
+            foreach (UIElement elmt in this.menuWrapPanel.Children)
+            {
+                Button btn = elmt as Button;
+                if (btn != null && btn.ContextMenu != null)
+                {
+                    boutons.Add(btn);
+                }
+            }
+            return boutons;
+        }
+
+        /// <summary>
+        /// Retire du menu les boutons des repertoires, avant que Nouveau ou Ouvrir ne les recree.
+        /// </summary>
+        private void RetireBoutonsRepertoire()
+        {
+            foreach (Button btn in this.BoutonsRepertoire())
+            {
+                this.menuWrapPanel.Children.Remove(btn);
+            }
         }
 
         private void RenItemMenu_Click(object sender, RoutedEventArgs e)
@@ -464,6 +508,13 @@ namespace TriPhoto
             // The old name is still in ind.Tag here, so the manager must be called before the Tag
             // is overwritten below.
             ImageElementManager.Manager.RenomerDirectory(ind.Tag as string, saisieDialog.NomRepertoire);
+            // Le titre et le label suivent le nouveau nom quand le repertoire renomme est le
+            // courant, comme dans SetRepertoireCourrant.
+            if (this.JeGardeLabel.Content as string == ind.Tag as string)
+            {
+                this.Title = "TriPhoto (" + saisieDialog.NomRepertoire + ")";
+                this.JeGardeLabel.Content = saisieDialog.NomRepertoire;
+            }
 
 
             ind.Tag = saisieDialog.NomRepertoire;
@@ -535,8 +586,11 @@ namespace TriPhoto
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // LoadProject fills listOfDirectory. If the dialog is cancelled the list stays
-                // empty and no button is created.
+                // empty and no button is created. The default directory is loaded but not
+                // reported, so its button is created here.
+                this.RetireBoutonsRepertoire();
                 ImageElementManager.Manager.LoadProject(dlg.FileName, ref listOfDirectory);
+                this.CreateBoutonNewDirectory(Properties.Resources.IKeepTooltip);
 
             }
 
@@ -557,8 +611,11 @@ namespace TriPhoto
         {
             if (System.Windows.Forms.MessageBox.Show(Properties.Resources.CreateNew, Properties.Resources.NewProject, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
             {
-                // The manager is cleared only on an explicit Yes.
+                // The manager is cleared only on an explicit Yes. Clear creates the default
+                // directory, whose button replaces those of the dropped directories.
                 ImageElementManager.Manager.Clear();
+                this.RetireBoutonsRepertoire();
+                this.CreateBoutonNewDirectory(Properties.Resources.IKeepTooltip);
             
             }
 			
