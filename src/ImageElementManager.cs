@@ -262,7 +262,7 @@ namespace TriPhoto
         /// <summary>
         /// Clear runs first and creates a fresh default keep directory. directoryList.Clear below
         /// discards it again, so only directories from the file survive. in_newDirectory is only
-        /// appended to, receiving custom directory names for the caller.
+        /// appended to, receiving the keep directory names other than GARDER, in the file's order.
         /// </summary>
         public bool LoadProject(string in_filePath, ref List<string> in_newDirectory)
         {
@@ -313,6 +313,7 @@ namespace TriPhoto
                         imageDir.ReloadDirectory(ImageMouseUpCallBack, ImageState.A_GARDER);
                         imageAGarderDirectory.ComputeMaxWidthFromWidth(MAX_WIDTH);
                         directoryList.Add(imageAGarderDirectory);
+                        in_newDirectory.Add(imageDir.Name);
                     }
                     else if (imageDir.Name == A_SUPPRIMER)
                     {

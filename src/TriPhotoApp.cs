@@ -586,11 +586,10 @@ namespace TriPhoto
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // LoadProject fills listOfDirectory. If the dialog is cancelled the list stays
-                // empty and no button is created. The default directory is loaded but not
-                // reported, so its button is created here.
+                // empty and no button is created. Each keep directory of the file is reported,
+                // so the buttons below are those of the file alone.
                 this.RetireBoutonsRepertoire();
                 ImageElementManager.Manager.LoadProject(dlg.FileName, ref listOfDirectory);
-                this.CreateBoutonNewDirectory(Properties.Resources.IKeepTooltip);
 
             }
 
