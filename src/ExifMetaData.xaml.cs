@@ -33,13 +33,14 @@ namespace TriPhoto
             if (exifMetaData == null)
                 return;
             // A failure on any label stops the rest. Labels filled earlier keep their new text,
-            // while later ones keep their previous content.
+            // while later ones keep their previous content. A missing camera model or software
+            // name is null and leaves its label empty.
             try
             {
                 WithHeightLabel.Content = exifMetaData.Width.ToString() + " x " + exifMetaData.Height.ToString();
                 DateLabel.Content = exifMetaData.DateImageTaken.ToString();
-                CameraLabel.Content = exifMetaData.CameraModel.ToString();
-                CreationSoftLabel.Content = exifMetaData.CreationSoftware.ToString();
+                CameraLabel.Content = exifMetaData.CameraModel;
+                CreationSoftLabel.Content = exifMetaData.CreationSoftware;
                 // convert du diaphragme
                 OuvertureLentilleLabel.Content = ConvertLensAperture(exifMetaData.LensAperture);
                 // distance focal

@@ -261,8 +261,9 @@ namespace TriPhoto
 
         /// <summary>
         /// Clear runs first and creates a fresh default keep directory. directoryList.Clear below
-        /// discards it again, so only directories from the file survive. in_newDirectory is only
-        /// appended to, receiving the keep directory names other than GARDER, in the file's order.
+        /// discards it again, so only directories from the file survive, unless the file holds no
+        /// keep directory: then that fresh one is kept. in_newDirectory is only appended to,
+        /// receiving the keep directory names other than GARDER, in the file's order.
         /// </summary>
         public bool LoadProject(string in_filePath, ref List<string> in_newDirectory)
         {
@@ -353,6 +354,14 @@ namespace TriPhoto
                 // The base folder is saved with every directory. The keep panel then shows the
                 // last keep directory loaded alone, as SetDefaultDirectory does.
                 directoryBase = imageASupprimerDirectory.DirectoryBase;
+                // Without a keep directory in the file, kept images go to Clear's fresh one, which
+                // is then saved, transferred and reported like a loaded one.
+                if (directoryList.Count == 0)
+                {
+                    imageAGarderDirectory.DirectoryBase = directoryBase;
+                    directoryList.Add(imageAGarderDirectory);
+                    in_newDirectory.Add(imageAGarderDirectory.Name);
+                }
                 this.SetDefaultDirectory(imageAGarderDirectory.Name);
             }
             if (LoadEnd != null)
@@ -819,7 +828,7 @@ namespace TriPhoto
         /// <summary>
         /// Totals are counted before any copy so each progress tick can become a percentage. Order
         /// is to-determine, to-delete, then directoryList; unclassified images are not transferred.
-        /// An exception stops the remaining directories and is swallowed, and LoadEnd is raised
+        /// An exception stops the remaining directories and is shown, and LoadEnd is raised
         /// either way.
         /// </summary>
         public void Transfert(bool in_applyRotation)
@@ -846,8 +855,16 @@ namespace TriPhoto
                     id.CopieProgress -= CopieProgress;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The directory that threw keeps no progress handler for the next transfer.
+                this.imageADeterminerDirectory.CopieProgress -= CopieProgress;
+                this.imageASupprimerDirectory.CopieProgress -= CopieProgress;
+                foreach (ImageDirectory id in directoryList)
+                {
+                    id.CopieProgress -= CopieProgress;
+                }
+                MessageBox.Show(String.Format("{0} : {1}", TriPhoto.Properties.Resources.TransfertError, ex.Message));
             }
             finally
             {

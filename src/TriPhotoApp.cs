@@ -208,6 +208,11 @@ namespace TriPhoto
 
             // A single picture is shown unless it was dropped on itself. Several pictures switch
             // compare mode on first, through its toggle, so that all of them are shown together.
+            // Anything else, such as files from the desktop, gives no list and is ignored.
+            if (imgList == null)
+            {
+                return;
+            }
             if (imgList.Count == 1)
             {
                 if (e.Source != imgList[0].ViewImage)
@@ -236,6 +241,12 @@ namespace TriPhoto
         }
         private void ChangeStateOfImageList(List<ImageElement> in_imageList,ImageState in_state)
         {
+            // Un depot qui n'est pas une liste d'images, des fichiers du bureau par exemple, est
+            // ignore.
+            if (in_imageList == null)
+            {
+                return;
+            }
             foreach (ImageElement elt in in_imageList)
             {
                 elt.ImageState = in_state;
