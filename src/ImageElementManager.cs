@@ -372,7 +372,7 @@ namespace TriPhoto
         }
 
         /// <summary>
-        /// Scans row by row for the first cell that no child occupies. autorize becomes true when
+        /// Scans row by row for the first cell that no child occupies. occupied becomes true when
         /// some child already sits in the cell. Returns false with -1,-1 when every cell is taken;
         /// ImageStack declares one row and one column, so the scan starts from a 1x1 grid.
         /// </summary>
@@ -385,17 +385,17 @@ namespace TriPhoto
             {
                 for (int n = 0; n < nbColunm; n++)
                 {
-                    bool autorize = false;
+                    bool occupied = false;
                     foreach (UIElement ui in principaleView.Children)
                     {
                         int m = Grid.GetColumn(ui);
                         int p = Grid.GetRow(ui);
                         if (m == n && i == p)
                         {
-                            autorize = true;
+                            occupied = true;
                         }
                     }
-                    if (!autorize)
+                    if (!occupied)
                     {
                         out_row = i;
                         out_colunm = n;
@@ -776,48 +776,42 @@ namespace TriPhoto
                 LoadBegin();
             }
 
-            string[] path;
             List<string> listFileString = new List<string>();
 
-            foreach (string context in listFileStringExtension)
+            foreach (string extension in listFileStringExtension)
             {
-                path = Directory.GetFiles(in_filePath, context);
-                listFileString.AddRange(path);
+                listFileString.AddRange(Directory.GetFiles(in_filePath, extension));
             }
 
+            int listFileStringCount = listFileString.Count;
+            int i = 0;
+            foreach (string name in listFileString)
             {
-                int listFileStringCount = listFileString.Count;
+                i++;
+                ImageElement ie = new ImageElement(name);
+                ie.Cursor = System.Windows.Input.Cursors.Hand;
+                ie.ImageState = ImageState.NON_CLASSE;
+                if (LoadProgress != null)
                 {
-                    int i = 0;
-                    foreach (string name in listFileString)
-                    {
-                        i++;
-                        ImageElement ie = new ImageElement(name);
-                        ie.Cursor = System.Windows.Input.Cursors.Hand;
-                        ie.ImageState = ImageState.NON_CLASSE;
-                        if (LoadProgress != null)
-                        {
-                            LoadProgress(Convert.ToInt32((double)i / (double)listFileStringCount * 100), name);
-                        }
-                        ie.MouseUp += ImageMouseUpCallBack;
-                        ie.MouseWheel += ImageMouseWheelCallBack;
-                    }
-
-                    directoryBase = in_filePath;
-                    imageAGarderDirectory.DirectoryBase = directoryBase;
-                    imageADeterminerDirectory.DirectoryBase = directoryBase;
-                    imageASupprimerDirectory.DirectoryBase = directoryBase;
-
-                    foreach (ImageDirectory id in directoryList)
-                    {
-                        id.DirectoryBase = directoryBase;
-                    }
-
-                    if (LoadEnd != null)
-                    {
-                        LoadEnd();
-                    }
+                    LoadProgress(Convert.ToInt32((double)i / listFileStringCount * 100), name);
                 }
+                ie.MouseUp += ImageMouseUpCallBack;
+                ie.MouseWheel += ImageMouseWheelCallBack;
+            }
+
+            directoryBase = in_filePath;
+            imageAGarderDirectory.DirectoryBase = directoryBase;
+            imageADeterminerDirectory.DirectoryBase = directoryBase;
+            imageASupprimerDirectory.DirectoryBase = directoryBase;
+
+            foreach (ImageDirectory id in directoryList)
+            {
+                id.DirectoryBase = directoryBase;
+            }
+
+            if (LoadEnd != null)
+            {
+                LoadEnd();
             }
         }
 
@@ -898,7 +892,7 @@ namespace TriPhoto
             ++_currentCopyProgress;
             if (LoadProgress != null)
             {
-                int percent = Convert.ToInt32(Math.Floor((((double)_currentCopyProgress / (double)_nbImageInDirectories) * 100)));
+                int percent = Convert.ToInt32(Math.Floor((double)_currentCopyProgress / _nbImageInDirectories * 100));
                 LoadProgress(percent, in_text);
             }
         }
