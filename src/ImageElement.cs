@@ -65,21 +65,21 @@ namespace TriPhoto
                 {
                     viewImage = new Image();
 
-                    BitmapImage bmpEx1 = new BitmapImage();
-                    bmpEx1.BeginInit();
-                    bmpEx1.UriSource = this.uriSource;
-                    bmpEx1.EndInit();
+                    BitmapImage bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.UriSource = this.uriSource;
+                    bitmap.EndInit();
 
                     // With OnLoad the pixels are decoded once here. The crop below spans the full
                     // picture and is kept so Rotate can start again from the unrotated pixels.
-                    CachedBitmap cachedBmpEx1 = new CachedBitmap(
-                    bmpEx1,
+                    CachedBitmap cachedBitmap = new CachedBitmap(
+                    bitmap,
                     BitmapCreateOptions.None,
                     BitmapCacheOption.OnLoad);
 
 
-                    Int32Rect rect = new Int32Rect(0, 0, bmpEx1.PixelWidth, bmpEx1.PixelHeight);
-                    crop = new CroppedBitmap(cachedBmpEx1, rect);
+                    Int32Rect rect = new Int32Rect(0, 0, bitmap.PixelWidth, bitmap.PixelHeight);
+                    crop = new CroppedBitmap(cachedBitmap, rect);
 
                     BitmapSource viewImageSource = new TransformedBitmap(crop, new RotateTransform(rotation));
                     if (inGray == true)

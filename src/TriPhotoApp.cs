@@ -60,10 +60,9 @@ namespace TriPhoto
         }
 
         void ImageListScrollViewer_KeyUp(object sender, KeyEventArgs e){
-            List<ImageElement> imgList = null;
             int ind = -1;
 
-            imgList = ImageElementManager.Manager.GetSelectedImage();
+            List<ImageElement> imgList = ImageElementManager.Manager.GetSelectedImage();
             if (imgList.Count > 0)
             {
                 // With nothing selected, ind stays -1, so Down selects the first picture and Up
@@ -449,11 +448,11 @@ namespace TriPhoto
 
         private void SuppItemMenu_Click(object sender,RoutedEventArgs e)
         {
-            MenuItem ind = sender as MenuItem;
-            ImageElementManager.Manager.RemDirectoy(ind.Tag as string);
+            MenuItem item = sender as MenuItem;
+            ImageElementManager.Manager.RemDirectoy(item.Tag as string);
 
 
-            ContextMenu cm = ind.Parent as ContextMenu;
+            ContextMenu cm = item.Parent as ContextMenu;
 
             // The button is removed through the menu's Tag, which points to the button that owns
             // this menu.
@@ -461,7 +460,7 @@ namespace TriPhoto
 
             // Quand le repertoire supprime est le courant, le dernier bouton restant devient le
             // courant, ou le repertoire par defaut est recree s'il n'en reste aucun.
-            if (this.JeGardeLabel.Content as string == ind.Tag as string)
+            if (this.JeGardeLabel.Content as string == item.Tag as string)
             {
                 List<Button> boutons = this.BoutonsRepertoire();
                 if (boutons.Count > 0)
@@ -506,7 +505,7 @@ namespace TriPhoto
 
         private void RenItemMenu_Click(object sender, RoutedEventArgs e)
         {
-            MenuItem ind = sender as MenuItem;
+            MenuItem item = sender as MenuItem;
 
             SaisieRepertoire saisieDialog = new SaisieRepertoire();            
 
@@ -516,28 +515,28 @@ namespace TriPhoto
                 return;
             }           
 
-            // The old name is still in ind.Tag here, so the manager must be called before the Tag
+            // The old name is still in item.Tag here, so the manager must be called before the Tag
             // is overwritten below.
-            ImageElementManager.Manager.RenomerDirectory(ind.Tag as string, saisieDialog.NomRepertoire);
+            ImageElementManager.Manager.RenomerDirectory(item.Tag as string, saisieDialog.NomRepertoire);
             // Le titre et le label suivent le nouveau nom quand le repertoire renomme est le
             // courant, comme dans SetRepertoireCourrant.
-            if (this.JeGardeLabel.Content as string == ind.Tag as string)
+            if (this.JeGardeLabel.Content as string == item.Tag as string)
             {
                 this.Title = "TriPhoto (" + saisieDialog.NomRepertoire + ")";
                 this.JeGardeLabel.Content = saisieDialog.NomRepertoire;
             }
 
 
-            ind.Tag = saisieDialog.NomRepertoire;
+            item.Tag = saisieDialog.NomRepertoire;
 
-            ContextMenu cm = ind.Parent as ContextMenu;
+            ContextMenu cm = item.Parent as ContextMenu;
             
 
             // Every item of this context menu carries the directory name in its Tag, so the other
             // items must follow the rename as well.
             foreach (MenuItem i in cm.Items)
             {
-                if(i != ind)
+                if(i != item)
                     i.Tag = saisieDialog.NomRepertoire;
             }
             Button btn = cm.Tag as Button;
