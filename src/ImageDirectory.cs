@@ -116,7 +116,7 @@ namespace TriPhoto
                 // an equal value, the manager is not called when in_imageState is that default.
                 l_vignette.ImageState = in_imageState;
                 l_vignette.Cursor = Cursors.Hand;
-                l_vignette.MouseUp += new MouseButtonEventHandler(l_mouseUpCallBack.Invoke);
+                l_vignette.MouseUp += l_mouseUpCallBack;
             }
         }
         /// <summary>
